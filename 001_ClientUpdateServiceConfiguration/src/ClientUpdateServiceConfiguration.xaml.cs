@@ -37,7 +37,7 @@ namespace ClientUpdateService.Configuration.Plugin
 				this.ConfigFileDate.Value = DateTime.Parse(configFile.configDate);
 			}
 
-			configFile = plugIn.GetApplicationConfig("..\\ZenleZa.AutoUpdate.ServiceManager.exe.config");
+			configFile = plugIn.GetApplicationConfig("..\\SigmaCare.AutoUpdate.ServiceManager.exe.config");
 			Configuration config = plugIn.GetDotNetAppConfig(configFile);
 
 			string serviceHostTraceValue = "0";
