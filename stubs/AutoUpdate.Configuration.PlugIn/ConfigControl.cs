@@ -139,10 +139,13 @@ namespace AutoUpdate.Configuration.PlugIn
 		public string GetFieldLabel(string name)
 		{
 			object control = FindControl(ParentControl, name);
-			foreach (Label label in FindAll<Label>(ParentControl))
+			if (control != null)
 			{
-				if (control != null && label.Target == control && label.Content != null)
-					return label.Content.ToString().TrimEnd(':');
+				foreach (Label label in FindAll<Label>(ParentControl))
+				{
+					if (label.Target == control && label.Content != null)
+						return label.Content.ToString().TrimEnd(':');
+				}
 			}
 			return name;
 		}
