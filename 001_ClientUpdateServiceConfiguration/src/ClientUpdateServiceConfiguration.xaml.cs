@@ -4,6 +4,7 @@ namespace ClientUpdateService.Configuration.Plugin
 	using System;
 	using System.CodeDom.Compiler;
 	using System.Configuration;
+	using System.Globalization;
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Xml;
@@ -32,9 +33,9 @@ namespace ClientUpdateService.Configuration.Plugin
 			SiteApplicationConfiguration configFile = plugIn.GetApplicationConfig("ZenleZa.AutoUpdate.ClientUpdateService.dll.config");
 			if (configFile != null)
 			{
-				// DateTime.Parse uses the current culture, so the stored date text must parse in
-				// that culture or this throws.
-				this.ConfigFileDate.Value = DateTime.Parse(configFile.configDate);
+				// The stored date is written month first under the invariant culture, so it is
+				// read back the same way on any machine.
+				this.ConfigFileDate.Value = DateTime.Parse(configFile.configDate, CultureInfo.InvariantCulture);
 			}
 
 			configFile = plugIn.GetApplicationConfig("..\\SigmaCare.AutoUpdate.ServiceManager.exe.config");

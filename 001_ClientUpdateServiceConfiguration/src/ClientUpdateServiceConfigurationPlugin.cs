@@ -4,6 +4,7 @@ namespace ClientUpdateService.Configuration.Plugin
     using System;
     using System.CodeDom.Compiler;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Runtime.CompilerServices;
     using System.Xml;
 
@@ -29,7 +30,7 @@ namespace ClientUpdateService.Configuration.Plugin
         {
             // All new files get the same date stamp, formatted as month/day/year with a 12-hour
             // clock and AM/PM, for example "h:mm tt" gives "2:05 PM".
-            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
             SiteApplicationConfiguration configFile = base.GetApplicationConfig("ZenleZa.AutoUpdate.ClientUpdateService.dll.config");
             if (configFile == null)
             {
@@ -83,7 +84,6 @@ namespace ClientUpdateService.Configuration.Plugin
             configFile.SetXmlData(xmlData);
             list.Add(configFile);
             configFile = base.GetApplicationConfig(@"..\SigmaCare.AutoUpdate.ServiceManager.exe.config");
-            configFile.configDate = configControl.FileDate;
             configFile.SetXmlData(base.LoadTemplateConfigFile(configFile));
             configFile.SetXmlData(configFile.AsXmlDocument());
             // Only the date part is compared: a new day on the page replaces the stored date,

@@ -1,6 +1,7 @@
 using AutoUpdate.Configuration.PlugIn;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -747,7 +748,7 @@ namespace IntegrationLocalAgent.Configuration.Plugin
         {
             // The time stamp is formatted as month/day/year with a 12-hour clock, for example
             // "03/07/2024 2:05 PM", and is used for both new entries.
-            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
 
             SiteApplicationConfiguration config = base.GetApplicationConfig("RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config");
             // Existing stored configs are reused. A new main config is filled from the template,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -34,12 +35,18 @@ namespace IntegrationLocalAgent.Configuration.Plugin
         {
             base.UpdateUI(plugIn);
 
-            // The config is used without a null check after this point, so a missing file throws
-            // at AsXmlDocument rather than leaving the page empty.
+            // A missing file is replaced by one built from the template, so the page shows the
+            // template's values.
             SiteApplicationConfiguration config = plugIn.GetApplicationConfig("RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config");
 
             if (config != null)
-                ConfigFileDate.Value = DateTime.Parse(config.configDate);
+                ConfigFileDate.Value = DateTime.Parse(config.configDate, CultureInfo.InvariantCulture);
+            else
+            {
+                config = new SiteApplicationConfiguration();
+                config.configFileName = "RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config";
+                config.SetXmlData(plugIn.LoadTemplateConfigFile(config));
+            }
 
             XmlDocument configFile = config.AsXmlDocument();
 
@@ -158,13 +165,13 @@ namespace IntegrationLocalAgent.Configuration.Plugin
             {
                 string connstring = trace.Attributes["initData"].Value;
                 // This uses the same name=value;... format as ProcessConfigurationData, and each
-                // part must contain '='.
-                string[] connStringParts = connstring.Split(';');
+                // part must contain '='. Empty parts are skipped and a value may itself hold '='.
+                string[] connStringParts = connstring.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (string part in connStringParts)
                 {
-                    string name = part.Split('=')[0];
-                    string value = part.Split('=')[1];
+                    string name = part.Split(new[] { '=' }, 2)[0];
+                    string value = part.Split(new[] { '=' }, 2)[1];
 
                     // We don't need to check for values that don't exist because those are part of the template
                     SetData("Legacy" + name, value);
@@ -218,13 +225,13 @@ namespace IntegrationLocalAgent.Configuration.Plugin
 		/// <summary>
 		/// Reads a processor's semicolon-separated initData, such as
 		/// "pollingRate=30000;default=true", into the matching controls. Each part must contain
-		/// '=', otherwise indexing [1] throws. An empty initData produces one empty part and also
-		/// throws.
+		/// '=', otherwise indexing [1] throws; empty parts are skipped, and a value may itself
+		/// hold '='.
 		/// </summary>
 		private void ProcessConfigurationData(XmlNode node)
 		{
 			string initData = node.Attributes["initData"].Value;
-			string[] dataParts = initData.Split(';');
+			string[] dataParts = initData.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			
 			// Names are lowercased before building control keys, so the SetData lookup has to
 			// tolerate case differences from the XAML names.
@@ -235,8 +242,8 @@ namespace IntegrationLocalAgent.Configuration.Plugin
 
 			foreach (string dataPart in dataParts)
 			{
-				string name = dataPart.Split('=')[0];
-				string value = dataPart.Split('=')[1];
+				string name = dataPart.Split(new[] { '=' }, 2)[0];
+				string value = dataPart.Split(new[] { '=' }, 2)[1];
 
 				// Stored values are milliseconds and the page shows seconds. Integer division
 				// truncates, so 30000 shows as 30 and 1500 shows as 1; a value that is not an

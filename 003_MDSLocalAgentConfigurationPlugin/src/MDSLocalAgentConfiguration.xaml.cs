@@ -1,5 +1,6 @@
 using AutoUpdate.Configuration.PlugIn;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
 using System.Xml;
@@ -42,7 +43,14 @@ namespace MDSLocalAgent.Configuration.Plugin
             if (config != null)
             {
                 // get the date value and add it to the control.
-                ConfigFileDate.Value = DateTime.Parse(config.configDate);
+                ConfigFileDate.Value = DateTime.Parse(config.configDate, CultureInfo.InvariantCulture);
+            }
+            else
+            {
+                // No stored file yet: the page shows the template's values.
+                config = new SiteApplicationConfiguration();
+                config.configFileName = "RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config";
+                config.SetXmlData(plugIn.LoadTemplateConfigFile(config));
             }
 
             // get the xml document for the config file
@@ -58,15 +66,15 @@ namespace MDSLocalAgent.Configuration.Plugin
                 string initData = customProcessor.Attributes["initData"].Value;
 
                 // split and get the dictionary
-                string[] keyValues = initData.Split(';');
+                string[] keyValues = initData.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
                 // add to the UI
                 foreach (string kv in keyValues)
                 {
                     // Each initData entry has the form key=value, as written by UpdateConfigs with
                     // the interfaceID, batchSize and pollingRate keys.
-                    string key = kv.Split('=')[0];
-                    string val = kv.Split('=')[1];
+                    string key = kv.Split(new[] { '=' }, 2)[0];
+                    string val = kv.Split(new[] { '=' }, 2)[1];
                     // The key is passed with the case used in the file, for example "interfaceID".
                     SetData(key, val);
                 }

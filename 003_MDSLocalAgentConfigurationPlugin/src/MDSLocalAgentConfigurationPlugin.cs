@@ -2,6 +2,7 @@ using System.Text;
 using System.Xml;
 using AutoUpdate.Configuration.PlugIn;
 using System;
+using System.Globalization;
 using MDSLocalAgent.Configuration.Plugin.Properties;
 
 namespace MDSLocalAgent.Configuration.Plugin
@@ -125,10 +126,9 @@ namespace MDSLocalAgent.Configuration.Plugin
 
             // set the url security mode
             XmlNode securityModeNode = xmlData.SelectSingleNode("//configuration/system.serviceModel/bindings/basicHttpBinding/binding[@name='MDSServiceSoap']/security");
-            // StartsWith here is case-sensitive, so only an address beginning with lowercase
-            // "https" gets Transport security; anything else gets None. UpdateUI lowercases the
-            // address it loads, so a reloaded value matches.
-            securityModeNode.Attributes["mode"].Value = serviceUrlNode.Value.StartsWith("https") ? "Transport" : "None";
+            // An address beginning with "https", in any case, gets Transport security; anything
+            // else gets None.
+            securityModeNode.Attributes["mode"].Value = serviceUrlNode.Value.StartsWith("https", StringComparison.OrdinalIgnoreCase) ? "Transport" : "None";
 
             // parse the serviceConfiguration settings.
             XmlNode serviceConfig = xmlData.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/serviceConfiguration");
@@ -176,7 +176,7 @@ namespace MDSLocalAgent.Configuration.Plugin
         {
             // Time format used for the config date of a newly created file, for example
             // "03/07/2024 2:05 PM".
-            string currentTimeString = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+            string currentTimeString = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
 
             SiteApplicationConfiguration appConfig = GetApplicationConfig("RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config");
             // First use on a site: build the config from the template when no saved config exists

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -78,7 +79,7 @@ namespace TalveVia.Configuration.Plugin
 					this.WorkItemPollingRateInMinutes.Text = "30";
 				}
 
-				this.ConfigFileDate.Value = DateTime.Parse(config.configDate);
+				this.ConfigFileDate.Value = DateTime.Parse(config.configDate, CultureInfo.InvariantCulture);
 			}
 			// no configuration, so use current date
 			else

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -167,9 +168,9 @@ namespace TalveVia.Configuration.Plugin
 
             if (!string.IsNullOrEmpty(pollRateMins))
             {
-                // Throws on text that is not a whole number. The text box filter allows only
-                // digits.
-                int pollRate = int.Parse(pollRateMins);
+                // Text that is not a whole number, such as a fraction read from an old
+                // millisecond setting, counts as 0 and so is reported below.
+                int.TryParse(pollRateMins, out int pollRate);
 
                 // The range runs from 1 minute to 1440 minutes, which is one day.
                 if( pollRate < 1 || pollRate > 1440 )
@@ -198,9 +199,9 @@ namespace TalveVia.Configuration.Plugin
 		protected override void InitConfigs()
 		{
 			
-			// The format matches what DateTime.Parse reads back in the screen. The "tt" marker
-			// depends on the current culture.
-			string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+			// The format matches what DateTime.Parse reads back in the screen; both use the
+			// invariant culture, so the "tt" marker is always AM or PM.
+			string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
 			SiteApplicationConfiguration dotNetConfig = this.GetApplicationConfig("RENBEBEX.TalveVia.Service.dll.config");
 
 			if (dotNetConfig == null)

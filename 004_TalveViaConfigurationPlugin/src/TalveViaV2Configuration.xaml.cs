@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
@@ -71,9 +72,9 @@ namespace TalveVia.Configuration.Plugin
 					this.WorkItemPollingRateInMinutes.Text = "30";
 				}
 
-				// The date is parsed under the current culture, matching the format InitConfigs
+				// The date is parsed under the invariant culture, matching the format InitConfigs
 				// writes.
-				this.ConfigFileDate.Value = DateTime.Parse(config.configDate);
+				this.ConfigFileDate.Value = DateTime.Parse(config.configDate, CultureInfo.InvariantCulture);
 			}
 			// no configuration, so use current date
 			else

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Text;
 using AutoUpdate.Configuration.PlugIn;
 using System.Data;
@@ -162,9 +163,9 @@ namespace TalveVia.Configuration.Plugin
 
             if (!string.IsNullOrEmpty(pollRateMins))
             {
-                // Throws on text that is not a whole number; for example "1.5" fails here. The
-                // text box filter allows only digits.
-                int pollRate = int.Parse(pollRateMins);
+                // Text that is not a whole number, for example "1.5" read from an old
+                // millisecond setting, counts as 0 and so is reported below.
+                int.TryParse(pollRateMins, out int pollRate);
 
                 // The range runs from 1 minute to 1440 minutes, which is one day.
                 if( pollRate < 1 || pollRate > 1440 )
@@ -207,9 +208,9 @@ namespace TalveVia.Configuration.Plugin
 		protected override void InitConfigs()
 		{
             
-            // The format matches what DateTime.Parse reads back in UpdateUI. The "tt" marker
-            // depends on the current culture.
-            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+            // The format matches what DateTime.Parse reads back in UpdateUI; both use the
+            // invariant culture, so the "tt" marker is always AM or PM.
+            string configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
             SiteApplicationConfiguration dotNetConfig = this.GetApplicationConfig("RENBEBEX.TalveVia.Service.dll.config");
 
             if (dotNetConfig == null)

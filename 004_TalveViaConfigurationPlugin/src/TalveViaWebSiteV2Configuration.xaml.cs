@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
@@ -52,16 +53,17 @@ namespace TalveVia.Configuration.Plugin
                     doc.LoadXml(config.Value);
 
                     // The key is matched exactly and is case sensitive. A file without a
-                    // RequireSSL entry gives a null node, and the next line then fails.
+                    // RequireSSL entry gives a null node and leaves the check box as it is.
                     XmlNode node = doc.SelectSingleNode("//configuration/appSettings/add[@key='RequireSSL']");
 
                     // Read the value from the config and set it in the check box (true or false string)
-                    base.SetData("RequireSSL", node.Attributes["value"].Value);
+                    if (node != null)
+                        base.SetData("RequireSSL", node.Attributes["value"].Value);
                 }
 
                 // configDate has to be a date string that DateTime.Parse can read under the
-                // current culture, or parsing throws.
-                this.ConfigFileDate.Value = DateTime.Parse(config.configDate);
+                // invariant culture, or parsing throws.
+                this.ConfigFileDate.Value = DateTime.Parse(config.configDate, CultureInfo.InvariantCulture);
             }
             else
                 this.ConfigFileDate.Value = DateTime.Now;

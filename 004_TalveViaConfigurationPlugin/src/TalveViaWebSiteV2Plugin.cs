@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using AutoUpdate.Configuration.PlugIn;
 
@@ -58,7 +59,7 @@ namespace TalveVia.Configuration.Plugin
 
 		protected override void InitConfigs()
 		{
-			string date = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+			string date = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
 
 			var websiteConfig = GetApplicationConfig("TalveViaClientWebSiteConfigurationSettings.xml");
 			// A file that already exists keeps its data and date. Only a missing one is created

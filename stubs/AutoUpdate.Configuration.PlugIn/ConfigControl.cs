@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -62,7 +63,7 @@ namespace AutoUpdate.Configuration.PlugIn
 
 			DateTimePicker picker = control as DateTimePicker;
 			if (picker != null)
-				return picker.Value.HasValue ? picker.Value.Value.ToString(DateTimePicker.Format) : null;
+				return picker.Value.HasValue ? picker.Value.Value.ToString(DateTimePicker.Format, CultureInfo.InvariantCulture) : null;
 
 			TextBox textBox = control as TextBox;
 			if (textBox != null)
@@ -101,7 +102,7 @@ namespace AutoUpdate.Configuration.PlugIn
 			if (picker != null)
 			{
 				DateTime value;
-				picker.Value = DateTime.TryParse(text, out value) ? value : (DateTime?)null;
+				picker.Value = DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
 			}
 			else if (textBox != null)
 				textBox.Text = text;

@@ -1,6 +1,7 @@
 // Stand-in for the host's plug-in API: the site manifest classes, read and written by the host
 // with XmlSerializer.
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using AutoUpdate.Configuration.PlugIn.Utility;
@@ -93,7 +94,7 @@ namespace AutoUpdate.Configuration.PlugIn
 		public void UpdateConfigDateIfNeeded()
 		{
 			if (m_value != m_firstValue)
-				configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt");
+				configDate = DateTime.Now.ToString("MM/dd/yyyy h:mm tt", CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -1,16 +1,17 @@
 // Stand-in for the host's plug-in API: the string helpers the plug-ins call.
 using System;
+using System.Globalization;
 
 namespace AutoUpdate.Configuration.PlugIn
 {
 	public static class StringExtensions
 	{
 		/// <summary>
-		/// Returns the date part of a date and time text.
+		/// Returns the date part of a date and time text written under the invariant culture.
 		/// </summary>
 		public static string ToDateString(this string text)
 		{
-			return DateTime.Parse(text).ToShortDateString();
+			return DateTime.Parse(text, CultureInfo.InvariantCulture).ToShortDateString();
 		}
 
 		/// <summary>

@@ -13,7 +13,8 @@ namespace Xceed.Wpf.Toolkit
 	public class DateTimePicker : TextBox
 	{
 		/// <summary>
-		/// The format of the text, the one the plug-ins write their config dates in.
+		/// The format of the text under the invariant culture, the one the plug-ins write their
+		/// config dates in.
 		/// </summary>
 		public const string Format = "MM/dd/yyyy h:mm tt";
 
@@ -40,7 +41,7 @@ namespace Xceed.Wpf.Toolkit
 
 			DateTime? value = (DateTime?)e.NewValue;
 			picker.m_syncing = true;
-			picker.Text = value.HasValue ? value.Value.ToString(Format) : string.Empty;
+			picker.Text = value.HasValue ? value.Value.ToString(Format, CultureInfo.InvariantCulture) : string.Empty;
 			picker.m_syncing = false;
 		}
 
@@ -52,7 +53,7 @@ namespace Xceed.Wpf.Toolkit
 
 			DateTime parsed;
 			m_syncing = true;
-			Value = DateTime.TryParseExact(Text, Format, CultureInfo.CurrentCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
+			Value = DateTime.TryParseExact(Text, Format, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
 			m_syncing = false;
 		}
 	}
