@@ -39,25 +39,25 @@ namespace ClientUpdateService.Configuration.Plugin
                 configFile.configFileName = "ZenleZa.AutoUpdate.ClientUpdateService.dll.config";
                 configFile.SetXmlData(base.LoadTemplateConfigFile(configFile));
             }
-            SiteApplicationConfiguration configFile1 = base.GetApplicationConfig("ZenleZa.AutoUpdate.Engine.dll.config");
-            if (configFile1 == null)
+            SiteApplicationConfiguration engineConfigFile = base.GetApplicationConfig("ZenleZa.AutoUpdate.Engine.dll.config");
+            if (engineConfigFile == null)
             {
-                configFile1 = new SiteApplicationConfiguration();
-                configFile1.configDate = configDate;
-                configFile1.configFileName = "ZenleZa.AutoUpdate.Engine.dll.config";
-                configFile1.SetXmlData(base.LoadTemplateConfigFile(configFile1));
+                engineConfigFile = new SiteApplicationConfiguration();
+                engineConfigFile.configDate = configDate;
+                engineConfigFile.configFileName = "ZenleZa.AutoUpdate.Engine.dll.config";
+                engineConfigFile.SetXmlData(base.LoadTemplateConfigFile(engineConfigFile));
             }
-            SiteApplicationConfiguration configFile2 = base.GetApplicationConfig(@"..\SigmaCare.AutoUpdate.ServiceManager.exe.config");
-            if (configFile2 == null)
+            SiteApplicationConfiguration serviceManagerConfigFile = base.GetApplicationConfig(@"..\SigmaCare.AutoUpdate.ServiceManager.exe.config");
+            if (serviceManagerConfigFile == null)
             {
-                configFile2 = new SiteApplicationConfiguration();
-                configFile2.configDate = configDate;
-                configFile2.configFileName = @"..\SigmaCare.AutoUpdate.ServiceManager.exe.config";
-                configFile2.SetXmlData(base.LoadTemplateConfigFile(configFile2));
+                serviceManagerConfigFile = new SiteApplicationConfiguration();
+                serviceManagerConfigFile.configDate = configDate;
+                serviceManagerConfigFile.configFileName = @"..\SigmaCare.AutoUpdate.ServiceManager.exe.config";
+                serviceManagerConfigFile.SetXmlData(base.LoadTemplateConfigFile(serviceManagerConfigFile));
             }
             // Replaces the whole list, so the site application ends up with exactly these three
             // files, in this order.
-            base.SiteApplication.Configuration = new SiteApplicationConfiguration[] { configFile, configFile1, configFile2 };
+            base.SiteApplication.Configuration = new SiteApplicationConfiguration[] { configFile, engineConfigFile, serviceManagerConfigFile };
         }
 
         /// <summary>

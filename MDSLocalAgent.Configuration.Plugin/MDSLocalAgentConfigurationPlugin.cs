@@ -103,7 +103,7 @@ namespace MDSLocalAgent.Configuration.Plugin
         /// </summary>
         public override void UpdateConfigs()
         {
-            MDSLocalAgentConfiguration plugin = (MDSLocalAgentConfiguration)ConfigControl;
+            MDSLocalAgentConfiguration configControl = (MDSLocalAgentConfiguration)ConfigControl;
 
             // ge the local agent config file.
             SiteApplicationConfiguration appConfig = GetApplicationConfig("RENBEBEX.Integration.LocalAgent.ServiceLibrary.dll.config");
@@ -118,11 +118,11 @@ namespace MDSLocalAgent.Configuration.Plugin
             XmlNode customProcessor = xmlData.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/serviceConfiguration/processors/add[@name='OutboundMDSProcessing']");
             // Rebuilds initData in the same key=value;key=value form that UpdateUI splits on ';'
             // and '='.
-            customProcessor.Attributes["initData"].Value = string.Format("interfaceID={0};batchSize={1};pollingRate={2}", plugin.GetData("InterfaceID"), plugin.GetData("batchSize"), plugin.GetData("pollingRate"));
+            customProcessor.Attributes["initData"].Value = string.Format("interfaceID={0};batchSize={1};pollingRate={2}", configControl.GetData("InterfaceID"), configControl.GetData("batchSize"), configControl.GetData("pollingRate"));
 
             // set the service url and adjust the application setting
             XmlAttribute serviceUrlNode = xmlData.SelectSingleNode("//configuration/system.serviceModel/client/endpoint[@binding='basicHttpBinding']").Attributes["address"];
-            serviceUrlNode.Value = string.Format("{0}MDSService.asmx", plugin.GetData("TargetEnvironment"));
+            serviceUrlNode.Value = string.Format("{0}MDSService.asmx", configControl.GetData("TargetEnvironment"));
 
             // set the url security mode
             XmlNode securityModeNode = xmlData.SelectSingleNode("//configuration/system.serviceModel/bindings/basicHttpBinding/binding[@name='MDSServiceSoap']/security");
@@ -132,24 +132,24 @@ namespace MDSLocalAgent.Configuration.Plugin
 
             // parse the serviceConfiguration settings.
             XmlNode serviceConfig = xmlData.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/serviceConfiguration");
-            serviceConfig.Attributes["testMode"].Value = plugin.GetData("TestMode");
-            serviceConfig.Attributes["accountID"].Value = plugin.GetData("AccountID");
-            serviceConfig.Attributes["facilityID"].Value = plugin.GetData("FacilityID");
-            serviceConfig.Attributes["userName"].Value = plugin.GetData("UserName");
-            serviceConfig.Attributes["password"].Value = plugin.GetData("Password");
+            serviceConfig.Attributes["testMode"].Value = configControl.GetData("TestMode");
+            serviceConfig.Attributes["accountID"].Value = configControl.GetData("AccountID");
+            serviceConfig.Attributes["facilityID"].Value = configControl.GetData("FacilityID");
+            serviceConfig.Attributes["userName"].Value = configControl.GetData("UserName");
+            serviceConfig.Attributes["password"].Value = configControl.GetData("Password");
 
             // Write the edited document back; the changes above only touch the in-memory
             // XmlDocument until this call.
             appConfig.SetXmlData(xmlData);
 
             // customize the diagnostics settings.
-            UpdateTraceSetting("LocalAgentTrace", plugin.GetData("LocalAgentTrace"));
+            UpdateTraceSetting("LocalAgentTrace", configControl.GetData("LocalAgentTrace"));
             
             // Only the date parts are compared. A date picked by the user on another day wins;
             // otherwise the config date is left for UpdateConfigDateIfNeeded to decide.
-            if (plugin.FileDate.ToDateString() != appConfig.configDate.ToDateString())
+            if (configControl.FileDate.ToDateString() != appConfig.configDate.ToDateString())
             {
-                appConfig.configDate = plugin.FileDate;
+                appConfig.configDate = configControl.FileDate;
             }
             else
             {

@@ -94,7 +94,7 @@ namespace TalveVia.Configuration.Plugin
 		/// </summary>
 		public override void UpdateConfigs()
 		{
-			TalveViaConfiguration parent = (TalveViaConfiguration)this.ConfigControl;
+			TalveViaConfiguration configControl = (TalveViaConfiguration)this.ConfigControl;
 			SiteApplicationConfiguration dotNetConfig = this.GetApplicationConfig("RENBEBEX.TalveVia.Service.dll.config");
 
 			// Both files are rebuilt from their templates, so only the fields set below are kept
@@ -102,25 +102,25 @@ namespace TalveVia.Configuration.Plugin
 			dotNetConfig.SetXmlData(this.LoadTemplateConfigFile(dotNetConfig));
 
 			// Update the values
-            dotNetConfig.SetAppSetting("RootAppURL", parent.GetData("RootAppURL"));
-            dotNetConfig.SetAppSetting("DataRootPath", parent.GetData("DataRootPath"));
-            dotNetConfig.SetAppSetting("EnsureDataRootPathEncryption", parent.GetData("EnsureDataRootPathEncryption"));
-			dotNetConfig.SetAppSetting("WorkItemPollingRateInMinutes", parent.GetData("WorkItemPollingRateInMinutes"));
-			dotNetConfig.SetAppSetting("TargetMinutesPastTheHour", parent.GetData("TargetMinutesPastTheHour"));
+            dotNetConfig.SetAppSetting("RootAppURL", configControl.GetData("RootAppURL"));
+            dotNetConfig.SetAppSetting("DataRootPath", configControl.GetData("DataRootPath"));
+            dotNetConfig.SetAppSetting("EnsureDataRootPathEncryption", configControl.GetData("EnsureDataRootPathEncryption"));
+			dotNetConfig.SetAppSetting("WorkItemPollingRateInMinutes", configControl.GetData("WorkItemPollingRateInMinutes"));
+			dotNetConfig.SetAppSetting("TargetMinutesPastTheHour", configControl.GetData("TargetMinutesPastTheHour"));
 
-			dotNetConfig.SetAppSetting("TalveViaInstanceID", parent.GetData("TalveViaInstanceID"));
+			dotNetConfig.SetAppSetting("TalveViaInstanceID", configControl.GetData("TalveViaInstanceID"));
 
-			dotNetConfig.SetAppSetting("MaximumAdminHxAge", parent.GetData("MaximumAdminHxAge"));
+			dotNetConfig.SetAppSetting("MaximumAdminHxAge", configControl.GetData("MaximumAdminHxAge"));
 
-			dotNetConfig.SetAppSetting("AccountID", parent.GetData("AccountID"));
+			dotNetConfig.SetAppSetting("AccountID", configControl.GetData("AccountID"));
 
 
 			// Takes the file name that UpdateUI read. UpdateUI must therefore have run with a
 			// service config present, or this lookup cannot succeed.
-			SiteApplicationConfiguration remotingConfig = this.GetApplicationConfig(parent.RemotingConfigFile);
+			SiteApplicationConfiguration remotingConfig = this.GetApplicationConfig(configControl.RemotingConfigFile);
 
 			// Set the config file date.
-			remotingConfig.configDate = parent.FileDate;
+			remotingConfig.configDate = configControl.FileDate;
 			// Reset from the template before the provider node is looked up, so the attributes
 			// below must exist in that template.
 			remotingConfig.SetXmlData(this.LoadTemplateConfigFile(remotingConfig));
@@ -131,22 +131,22 @@ namespace TalveVia.Configuration.Plugin
 			XmlNode node = doc.SelectSingleNode("//configuration/system.runtime.remoting/application/channels/channel[@ref='http']/clientProviders/provider[@type='RENBEBEX.TalveVia.Client.Communications.SecurityClientChannelSinkProvider,RENBEBEX.TalveVia.Client']");
 
 			// Apply UI fields to the remoting provider
-			node.Attributes["AccountID"].Value = parent.GetData("AccountID");
-			node.Attributes["FacilityID"].Value = parent.GetData("FacilityID");
-			node.Attributes["UserName"].Value = parent.GetData("UserName");
-			node.Attributes["Password"].Value = parent.GetData("Password");
+			node.Attributes["AccountID"].Value = configControl.GetData("AccountID");
+			node.Attributes["FacilityID"].Value = configControl.GetData("FacilityID");
+			node.Attributes["UserName"].Value = configControl.GetData("UserName");
+			node.Attributes["Password"].Value = configControl.GetData("Password");
 
 			// Update Remoting config
 			remotingConfig.SetXmlData(doc);
 
 			// Set the config file date.
-			if (parent.FileDate.ToDateString() != dotNetConfig.configDate.ToDateString())
-				dotNetConfig.configDate = parent.FileDate;
+			if (configControl.FileDate.ToDateString() != dotNetConfig.configDate.ToDateString())
+				dotNetConfig.configDate = configControl.FileDate;
 			else
 				dotNetConfig.UpdateConfigDateIfNeeded();
 
 			// Update trace setting
-			this.UpdateTraceSetting("TalveViaTrace", parent.GetData("TalveViaTrace"));
+			this.UpdateTraceSetting("TalveViaTrace", configControl.GetData("TalveViaTrace"));
 
 			// Update configs to site manifest memory
 			this.SiteApplication.Configuration = new[]

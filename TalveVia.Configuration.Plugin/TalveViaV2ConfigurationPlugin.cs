@@ -113,7 +113,7 @@ namespace TalveVia.Configuration.Plugin
         /// </summary>
         public override void UpdateConfigs()
         {
-            TalveViaV2Configuration parent = (TalveViaV2Configuration)this.ConfigControl;
+            TalveViaV2Configuration configControl = (TalveViaV2Configuration)this.ConfigControl;
             SiteApplicationConfiguration dotNetConfig = this.GetApplicationConfig("RENBEBEX.TalveVia.Service.dll.config");
 
             // The file is rebuilt from the v2 template each time, so only the keys set below keep
@@ -122,27 +122,27 @@ namespace TalveVia.Configuration.Plugin
             dotNetConfig.SetXmlData(this.LoadTemplateConfigFile(dotNetConfig));
 
             // Update the values
-            dotNetConfig.SetAppSetting("RootAppURL", parent.GetData("RootAppURL"));
-            dotNetConfig.SetAppSetting("DataRootPath", parent.GetData("DataRootPath"));
-            dotNetConfig.SetAppSetting("EnsureDataRootPathEncryption", parent.GetData("EnsureDataRootPathEncryption"));
+            dotNetConfig.SetAppSetting("RootAppURL", configControl.GetData("RootAppURL"));
+            dotNetConfig.SetAppSetting("DataRootPath", configControl.GetData("DataRootPath"));
+            dotNetConfig.SetAppSetting("EnsureDataRootPathEncryption", configControl.GetData("EnsureDataRootPathEncryption"));
             // The value is written in minutes under its own key. The older millisecond key is only
             // ever read, never written.
-            dotNetConfig.SetAppSetting("WorkItemPollingRateInMinutes", parent.GetData("WorkItemPollingRateInMinutes"));
-            dotNetConfig.SetAppSetting("TargetMinutesPastTheHour", parent.GetData("TargetMinutesPastTheHour"));
-            dotNetConfig.SetAppSetting("TalveViaInstanceID", parent.GetData("TalveViaInstanceID"));
-            dotNetConfig.SetAppSetting("AccountID", parent.GetData("AccountID"));
+            dotNetConfig.SetAppSetting("WorkItemPollingRateInMinutes", configControl.GetData("WorkItemPollingRateInMinutes"));
+            dotNetConfig.SetAppSetting("TargetMinutesPastTheHour", configControl.GetData("TargetMinutesPastTheHour"));
+            dotNetConfig.SetAppSetting("TalveViaInstanceID", configControl.GetData("TalveViaInstanceID"));
+            dotNetConfig.SetAppSetting("AccountID", configControl.GetData("AccountID"));
 
             // This stores the checkbox value as the string that GetData returns for it.
-            dotNetConfig.SetAppSetting("AllowPHIIfNotEncrypted", parent.GetData("AllowPHIIfNotEncrypted") );
+            dotNetConfig.SetAppSetting("AllowPHIIfNotEncrypted", configControl.GetData("AllowPHIIfNotEncrypted") );
 
             // Set the config file date.
-            if (parent.FileDate.ToDateString() != dotNetConfig.configDate.ToDateString())
-                dotNetConfig.configDate = parent.FileDate;
+            if (configControl.FileDate.ToDateString() != dotNetConfig.configDate.ToDateString())
+                dotNetConfig.configDate = configControl.FileDate;
             else
                 dotNetConfig.UpdateConfigDateIfNeeded();
 
             // Update trace setting
-            this.UpdateTraceSetting("TalveViaTrace", parent.GetData("TalveViaTrace"));
+            this.UpdateTraceSetting("TalveViaTrace", configControl.GetData("TalveViaTrace"));
 
             // Update configs to site manifest memory
             this.SiteApplication.Configuration = new SiteApplicationConfiguration[]
