@@ -493,15 +493,15 @@ namespace IntegrationLocalAgent.Configuration.Plugin
             {
                 #region messageNode
                 node = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/messageConfiguration/messages/add[@name='ADTMessage']");
-                string temp = configControl.GetData("LegacyinsuranceIDField");
+                string insurance = configControl.GetData("LegacyinsuranceIDField");
 
                 // The insurance field pair carries its own trailing semicolon so it can sit
                 // between fixed keys. When the field is empty, nothing is inserted and no empty
                 // key is written.
-                if (!string.IsNullOrEmpty(temp))
-                    temp = string.Format("insuranceIDField={0};", temp);
+                if (!string.IsNullOrEmpty(insurance))
+                    insurance = string.Format("insuranceIDField={0};", insurance);
                 else
-                    temp = string.Empty;
+                    insurance = string.Empty;
 
                 string preferred = configControl.GetData("LegacypreferredIdentifierType");
 
@@ -520,7 +520,7 @@ namespace IntegrationLocalAgent.Configuration.Plugin
                 initData.Value = string.Format("sendAttending={0};admitTimeFromEVN={1};{2}unitToFacilityMap={3};excludeSelfContact={4};excludeExpiredInsurance={5};usePolicySuffix={6}{7}",
                                                 configControl.GetData("LegacysendAttending"),
                                                 configControl.GetData("LegacyadmitTimeFromEVN"),
-                                                temp,
+                                                insurance,
                                                 configControl.GetData("LegacyunitToFacilityMap"),
                                                 configControl.GetData("LegacyexcludeSelfContact"),
                                                 configControl.GetData("LegacyexcludeExpiredInsurance"),
@@ -708,7 +708,7 @@ namespace IntegrationLocalAgent.Configuration.Plugin
                 else
                 {
                     List<string> names = new List<string>();
-                    List<string> ints = new List<string>();
+                    List<string> interfaceNames = new List<string>();
                     foreach (ListViewItem item in configControl.lvwRoutingRules.Items)
                     {
                         string routingRule = item.Tag.ToString();
@@ -721,13 +721,13 @@ namespace IntegrationLocalAgent.Configuration.Plugin
                         // same key.
                         string interfaceName = routingRule.GetNamedValue("MSH3") + "_" + routingRule.GetNamedValue("MSH6");
 
-                        if (ints.Contains(interfaceName))
+                        if (interfaceNames.Contains(interfaceName))
                             sb.AppendFormat("{0}: Duplicate Routing Rule with MSH3: {1} and MSH6: {2}\r\n", this.Application, routingRule.GetNamedValue("MSH3"), routingRule.GetNamedValue("MSH6"));
 
                         // Names and keys are added after the checks. A value is reported once for
                         // each later repeat, so three equal rules give two messages.
                         names.Add(routingRule.GetNamedValue("Name"));
-                        ints.Add(interfaceName);
+                        interfaceNames.Add(interfaceName);
                     }
                 }
 

@@ -111,47 +111,47 @@ namespace IntegrationLocalAgent.Configuration.Plugin
             }
 
             // Trace
-            XmlNode trace = m_plugIn.ServiceManagerConfig.AsXmlDocument().SelectSingleNode("//configuration/system.diagnostics/switches/add[@name='LocalAgentTrace']");
-            if (trace != null)
-                SetData("LocalAgentTrace", trace.Attributes["value"].Value);
+            XmlNode node = m_plugIn.ServiceManagerConfig.AsXmlDocument().SelectSingleNode("//configuration/system.diagnostics/switches/add[@name='LocalAgentTrace']");
+            if (node != null)
+                SetData("LocalAgentTrace", node.Attributes["value"].Value);
             else
                 SetData("LocalAgentTrace", "0");
 
             // Web Service
-            trace = doc.SelectSingleNode("//configuration/system.serviceModel/client/endpoint[@binding='basicHttpBinding']");
-            if (trace != null)
+            node = doc.SelectSingleNode("//configuration/system.serviceModel/client/endpoint[@binding='basicHttpBinding']");
+            if (node != null)
             {
                 // Base URL.
-                SetData("PassthroughWebServiceADTEndPointURL", trace.Attributes["address"].Value);				
+                SetData("PassthroughWebServiceADTEndPointURL", node.Attributes["address"].Value);				
             }
             else
             {
-                trace = doc.SelectSingleNode("//configuration/appSettings/add[@key='SOSADTServiceURL']");
-                if (trace != null)
-                    SetData("PassthroughWebServiceADTEndPointURL", trace.Attributes["value"].Value);
+                node = doc.SelectSingleNode("//configuration/appSettings/add[@key='SOSADTServiceURL']");
+                if (node != null)
+                    SetData("PassthroughWebServiceADTEndPointURL", node.Attributes["value"].Value);
             }
 
             // Passthrough target
-            trace = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.HL7.PassthroughAdapter.Properties.Settings/setting[@name='RENBEBEX_Integration_HL7_PassthroughAdapter_BizTalkInboundService_InboundADTBizTalkWebService']/value");
-            if (trace != null)
-                SetData("PassthroughTargetEnvironment", trace.InnerText.ToLower().Replace("inboundadtwebservice.asmx", String.Empty));
+            node = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.HL7.PassthroughAdapter.Properties.Settings/setting[@name='RENBEBEX_Integration_HL7_PassthroughAdapter_BizTalkInboundService_InboundADTBizTalkWebService']/value");
+            if (node != null)
+                SetData("PassthroughTargetEnvironment", node.InnerText.ToLower().Replace("inboundadtwebservice.asmx", String.Empty));
 
             // Legacy target
-            trace = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.HL7.Properties.Settings/setting[@name='RENBEBEX_Integration_HL7_Messaging_BizTalk32_ResidentUpdateService']/value");
-            if (trace != null)
-                SetData("LegacyTargetEnvironment", trace.InnerText.ToLower().Replace("residentupdateservice.asmx", String.Empty));
+            node = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.HL7.Properties.Settings/setting[@name='RENBEBEX_Integration_HL7_Messaging_BizTalk32_ResidentUpdateService']/value");
+            if (node != null)
+                SetData("LegacyTargetEnvironment", node.InnerText.ToLower().Replace("residentupdateservice.asmx", String.Empty));
 
             // Outbound ADT Endpoint target
-            trace = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.ResidentMgmt.Out.Properties.Settings/setting[@name='RENBEBEX_Integration_ResidentMgmt_Out_LocalAgents_BizTalk_ResidentNotificationService']/value");
-            if (trace != null)
-                SetData("OutboundADTProcessorTargetEnvironment", trace.InnerText.ToLower().Replace("residentnotificationservice.asmx", String.Empty));
+            node = doc.SelectSingleNode("//configuration/applicationSettings/RENBEBEX.Integration.ResidentMgmt.Out.Properties.Settings/setting[@name='RENBEBEX_Integration_ResidentMgmt_Out_LocalAgents_BizTalk_ResidentNotificationService']/value");
+            if (node != null)
+                SetData("OutboundADTProcessorTargetEnvironment", node.InnerText.ToLower().Replace("residentnotificationservice.asmx", String.Empty));
 
             // Routing
-            trace = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.HL7.Routing/messageRoutingConfiguration");
+            node = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.HL7.Routing/messageRoutingConfiguration");
 
-            if (trace != null)
+            if (node != null)
             {
-                foreach (XmlAttribute attr in trace.Attributes)
+                foreach (XmlAttribute attr in node.Attributes)
                 {
                     // Each routing attribute maps to a control named "Passthrough" plus the
                     // attribute name, for example defaultAccountID to PassthroughDefaultAccountID.
@@ -160,10 +160,10 @@ namespace IntegrationLocalAgent.Configuration.Plugin
             }
 
             // Legacy connection string
-            trace = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/messageConfiguration/messages/add[@name='ADTMessage']");
-            if (trace != null)
+            node = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/messageConfiguration/messages/add[@name='ADTMessage']");
+            if (node != null)
             {
-                string connstring = trace.Attributes["initData"].Value;
+                string connstring = node.Attributes["initData"].Value;
                 // This uses the same name=value;... format as ProcessConfigurationData, and each
                 // part must contain '='. Empty parts are skipped and a value may itself hold '='.
                 string[] connStringParts = connstring.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -212,10 +212,10 @@ namespace IntegrationLocalAgent.Configuration.Plugin
 
             // Legacy Service configuration
 
-            trace = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/serviceConfiguration");
-            if (trace != null)
+            node = doc.SelectSingleNode("//configuration/RENBEBEX.Integration.LocalAgent.ServiceLibrary/serviceConfiguration");
+            if (node != null)
             {
-                foreach (XmlAttribute attr in trace.Attributes)
+                foreach (XmlAttribute attr in node.Attributes)
                 {
                     SetData(attr.Name, attr.Value);
                 }
@@ -373,9 +373,9 @@ namespace IntegrationLocalAgent.Configuration.Plugin
                 info.FileName = "notepad.exe";
                 info.Arguments = tmp;
 
-                Process sa = new Process();
-                sa.StartInfo = info;
-                sa.Start();
+                Process notepad = new Process();
+                notepad.StartInfo = info;
+                notepad.Start();
             }
         }
 

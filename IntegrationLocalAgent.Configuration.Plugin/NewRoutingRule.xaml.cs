@@ -23,12 +23,12 @@ namespace IntegrationLocalAgent.Configuration.Plugin
 	        this.InitializeComponent();
 	        if( data != null )
 	        {
-	            foreach( string s in data.Split( '|' ) )
+	            foreach( string pair in data.Split( '|' ) )
 	            {
 	                // The limit of 2 keeps any further '=' inside the value. A pair with no '='
-	                // yields one element, and xs[1] then throws IndexOutOfRangeException.
-	                string[] xs = s.Split( new[] { '=' }, 2 );
-	                this.SetData( "txt" + xs[ 0 ], xs[ 1 ] );
+	                // yields one element, and parts[1] then throws IndexOutOfRangeException.
+	                string[] parts = pair.Split( new[] { '=' }, 2 );
+	                this.SetData( "txt" + parts[ 0 ], parts[ 1 ] );
 	            }
 	            this.Title = "Edit Routing Rule";
 	        }
